@@ -10,6 +10,7 @@ public class AudioManager : MonoBehaviour {
 	private static bool IsMusicOn;
 	// Use this for initialization
 	void Awake () {
+		gameMusicAS = GetComponent<AudioSource>();
 		// One child AudioSource per clip; SoundFX values index into this array, so enum order must
 		// match the clips order.
 		sources = new AudioSource[clips.Length];
@@ -98,8 +99,6 @@ public class AudioManager : MonoBehaviour {
 		if(IsMusicOn){
 			switch (m) {
 			case Music.GameMusic:
-				// gameMusicAS is never assigned in this class, so this call needs it set elsewhere
-				// first.
 				gameMusicAS.Play ();
 				break;
 			}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Utility = Mivalix.HammerTeam.Utility;
 
 public class DigSoundManager : MonoBehaviour
 {

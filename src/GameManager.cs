@@ -4,6 +4,7 @@ using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using Mivalix.Ads;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
+using Utility = Mivalix.HammerTeam.Utility;
 
 public class GameManager : MonoBehaviour, IGUI
 {
@@ -220,7 +221,7 @@ public class GameManager : MonoBehaviour, IGUI
 		Constants.boostUntil = Time.time + 180;
 		// Health becomes 120 while boosted and 40 otherwise; with boostUntil just set 180 seconds
 		// ahead, the boosted value is what is used here.
-		networkManager.health = Constants.allTimeBoost || Time.time < (Constants.boostUntil - 5) ? (byte)120 : (byte)40;
+		PlayerManager.me.SetHealth(Constants.allTimeBoost || Time.time < (Constants.boostUntil - 5) ? (byte)120 : (byte)40);
 		// A boosted jump height applies only in god mode or offline; online non-god players keep
 		// the normal jump.
 		if (Constants.InGodMode || PhotonNetwork.offlineMode)

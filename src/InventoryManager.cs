@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Utility = Mivalix.HammerTeam.Utility;
 
 /// <summary>
 /// Hotbar of six item slots plus a pop-up window for picking among collected blocks.
@@ -120,6 +121,8 @@ public class InventoryManager : MonoBehaviour, IGUI {
 		showBlockSelectionGUI = false;
 	}
 	
+	public void SelectItem(SelectableItem item) { SelectItem((int)item); }
+
 	/// <summary>
 	/// Every path ends by telling the network manager the selected index, even after the nested
 	/// SelectItem calls.
@@ -228,8 +231,6 @@ public class InventoryManager : MonoBehaviour, IGUI {
 		selected = DrawBlockSet(ref scrollPosition, selected);
 		PlayerManager.me.SetSelectedBlock(selected);
 		if (Event.current.IsMouseDown(0)) {
-			// Input.mousePosition has y measured from the bottom while GUI rects use top-down
-			// coordinates, so taps may be tested against a mirrored row.
 			if (IsTapInItemRect(Input.mousePosition) == -1) {
 				showBlockSelectionGUI = false;
 				SelectItem((int)SelectableItem.QuickBlock);

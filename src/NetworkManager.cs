@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Utility = Mivalix.HammerTeam.Utility;
 
 public class NetworkManager : Photon.MonoBehaviour
 {
@@ -470,7 +471,7 @@ public class NetworkManager : Photon.MonoBehaviour
     [PunRPC]
     private void SetTeamColorsRPC(byte team)
     {
-        if (team == (byte)Team.Green || team == (byte)Team.None)
+        if (team == (byte)Team.Red || team == (byte)Team.None)
         {
             warriorRenderer.material = warriorRed;
             helmet.GetComponent<Renderer>().material = helmetRed;
@@ -672,7 +673,7 @@ public class NetworkManager : Photon.MonoBehaviour
 
     public void SetMapStateOnClients(MapState state)
     {
-        RPCOthers("SetMapStateRPC", state);
+        RPCOthers("SetMapStateRPC", (int)state);
     }
 
     public void GiveDamage(PhotonPlayer player, byte amount, bool isOnFire)
@@ -865,7 +866,7 @@ public class NetworkManager : Photon.MonoBehaviour
 
     void OnMasterClientSwitched(PhotonPlayer newMasterClient)
     {
-        if (newMasterClient.ID != PhotonNetwork.player.ID && photonView.isMine && GameManager.me.mapState == MapState.WaitingForPlayers)
+        if (newMasterClient.ID != PhotonNetwork.player.ID && photonView.isMine && GameManager.me.mapState == MapState.WaitingForState)
         {
             Debug.Log("Data Re-Requested from new Master");
             SendMeMapData();

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;    
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+using Utility = Mivalix.HammerTeam.Utility;
 
 public class PlayerManager : MonoBehaviour, IGUI
 {

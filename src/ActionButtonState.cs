@@ -1,0 +1,6 @@
+public enum ActionButtonState
+{
+	Hold,
+	Down,
+	Up
+}

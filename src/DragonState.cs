@@ -1,0 +1,6 @@
+public enum DragonState : int
+{
+	Idle,
+	Fly,
+	Fire
+}

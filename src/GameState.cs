@@ -1,0 +1,6 @@
+public enum GameState
+{
+	Resuming,
+	Paused,
+	TeamSelection
+}

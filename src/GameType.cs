@@ -1,0 +1,7 @@
+public enum GameType : int
+{
+	CaptureTheFlag,
+	TeamDeathmatch,
+	Deathmatch,
+	HeroDeathmatch
+}

@@ -1,0 +1,5 @@
+public enum GiantState : int
+{
+	Idle,
+	Walk
+}

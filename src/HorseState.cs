@@ -1,0 +1,7 @@
+public enum HorseState : int
+{
+	Idle,
+	Grumpy,
+	Run,
+	Jump
+}

@@ -1,0 +1,4 @@
+public interface IGUI
+{
+	void OnDGUI(bool sizeChanged);
+}

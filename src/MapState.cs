@@ -1,0 +1,7 @@
+public enum MapState : int
+{
+	Starting,
+	Playing,
+	End,
+	WaitingForState
+}

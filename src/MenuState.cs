@@ -1,0 +1,12 @@
+public enum MenuState
+{
+	Menu,
+	Mode,
+	Options,
+	ConnectingToServer,
+	ConnectionFail,
+	ConnectingToLobby,
+	JoinFail,
+	RoomSelection,
+	OfflineMapSelection
+}

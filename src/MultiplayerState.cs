@@ -1,0 +1,7 @@
+public enum MultiplayerState
+{
+	Spectating,
+	Respawning,
+	Dead,
+	Alive
+}

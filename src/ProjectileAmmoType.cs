@@ -1,0 +1,10 @@
+public enum ProjectileAmmoType
+{
+	Arrow,
+	BallistaAmmo,
+	CatapultAmmo,
+	Fire,
+	DragonFire,
+	GiantAxe,
+	Pickaxe
+}

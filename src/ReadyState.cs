@@ -1,0 +1,7 @@
+public enum ReadyState
+{
+	Landed,
+	OnTheWayOfFlyPoint,
+	OnTheWayOfLandPoint,
+	Landing
+}

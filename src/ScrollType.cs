@@ -1,0 +1,6 @@
+public enum ScrollType
+{
+	None,
+	Rooms,
+	Filters
+}

@@ -1,0 +1,5 @@
+public enum SiegeWeaponType
+{
+	Ballista,
+	Catapult
+}

@@ -1,0 +1,6 @@
+// Same order as the clips given to AudioManager.
+public enum SoundFX
+{
+	Click,
+	Engine
+}

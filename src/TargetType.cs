@@ -1,0 +1,10 @@
+public enum TargetType
+{
+	Nothing,
+	Map,
+	Player,
+	SiegeWeapon,
+	Horse,
+	Dragon,
+	Giant
+}

@@ -1,0 +1,5 @@
+public enum Warning
+{
+	TeamChange,
+	ConfirmExit
+}
