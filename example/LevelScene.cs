@@ -17,8 +17,9 @@ namespace Example
 			Make("Spectate1", null, Ground(32, 20, 12f), "SpectatePosition");
 			Make("HorseSpawn0", null, Ground(24, 44, 1.4f), "HorseSpawnPosition");
 			Make("HorseSpawn1", null, Ground(40, 20, 1.4f), "HorseSpawnPosition");
-			Make("DragonSpawn0", null, Ground(28, 50, 0.75f), "DragonSpawnPosition");
-			Make("DragonSpawn1", null, Ground(36, 56, 0.75f), "DragonSpawnPosition");
+			// The dragons stand near the north edge, so they face south over the map.
+			Make("DragonSpawn0", null, Ground(28, 50, 0.75f), "DragonSpawnPosition").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			Make("DragonSpawn1", null, Ground(36, 56, 0.75f), "DragonSpawnPosition").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 			Make("GiantSpawn0", null, Ground(20, 54, 0f), "GiantSpawnPosition");
 			Make("GiantSpawn1", null, Ground(44, 10, 0f), "GiantSpawnPosition");
 
@@ -100,7 +101,8 @@ namespace Example
 			Box(go, new Vector3(0f, 2.5f, 0f), new Vector3(2f, 5f, 2f));
 			GiantManager g = go.AddComponent<GiantManager>();
 			g.saddle = Make("Saddle", go.transform).transform;
-			g.damagePoint = Make("DamagePoint", go.transform, new Vector3(0f, 1f, 2f)).transform;
+			// The axe strikes at a warrior's head height: blocks more than one above the feet and players in reach.
+			g.damagePoint = Make("DamagePoint", go.transform, new Vector3(0f, 2f, 2f)).transform;
 			g.painSound = Sound(Make("PainSound", go.transform), Clip("giant_pain", 1.5f));
 			g.walkSound = Sound(Make("WalkSound", go.transform), Clip("giant_step", 0.5f));
 			g.attackSound = Sound(Make("AttackSound", go.transform), Clip("giant_attack", 1f));

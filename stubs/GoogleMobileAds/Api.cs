@@ -1,4 +1,5 @@
-// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): ads load at once; Show raises opening, (reward,) closed and logs a line. No real ads.
+// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): ads load at once; Show raises opening, (reward,) closed (later when
+// AdsHost holds it) and logs a line. No real ads.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -68,10 +69,13 @@ namespace GoogleMobileAds.Api
 			EngineHost.AddLog("ad: rewarded shown");
 			if (OnAdOpening != null)
 				OnAdOpening(this, EventArgs.Empty);
-			if (OnAdRewarded != null)
-				OnAdRewarded(this, new Reward());
-			if (OnAdClosed != null)
-				OnAdClosed(this, EventArgs.Empty);
+			AdsHost.Shown(() =>
+			{
+				if (OnAdRewarded != null)
+					OnAdRewarded(this, new Reward());
+				if (OnAdClosed != null)
+					OnAdClosed(this, EventArgs.Empty);
+			});
 		}
 
 		public string MediationAdapterClassName()
@@ -114,8 +118,11 @@ namespace GoogleMobileAds.Api
 			EngineHost.AddLog("ad: interstitial shown");
 			if (OnAdOpening != null)
 				OnAdOpening(this, EventArgs.Empty);
-			if (OnAdClosed != null)
-				OnAdClosed(this, EventArgs.Empty);
+			AdsHost.Shown(() =>
+			{
+				if (OnAdClosed != null)
+					OnAdClosed(this, EventArgs.Empty);
+			});
 		}
 
 		public void Destroy()

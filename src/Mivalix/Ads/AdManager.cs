@@ -201,7 +201,7 @@ namespace Mivalix.Ads
 		
 		static void AbortWatchDogThread () {
 			if (watchDogThread != null) {
-				watchDogThread.Abort ();
+				watchDogThread.Interrupt ();
 				watchDogThread = null;
 			}
 		}
