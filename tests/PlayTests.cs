@@ -28,8 +28,7 @@ public static class Play
 	// (deathmatch modes spawn at once without a team).
 	public static void Online(bool red = true, string mode = "CAPTURE THE FLAG")
 	{
-		Phone.Boot();
-		Phone.Do("click Allow", "wait 2", "click START GAME", "click ONLINE BATTLES", "click " + mode, "click Create");
+		Lobby.Create(mode);
 		if (!mode.Contains("DEATH"))
 			Phone.Do(red ? "click 491 342" : "click 789 342");
 		Assert.Empty(EngineHost.Exceptions);
