@@ -98,12 +98,6 @@ public static class PhotonHost
 		PhotonNetwork.SendMonoMessage("OnPhotonPlayerDisconnected", player);
 	}
 
-	public static void MakeMaster(PhotonPlayer player)
-	{
-		PhotonNetwork.room.master = player;
-		PhotonNetwork.SendMonoMessage("OnMasterClientSwitched", player);
-	}
-
 	// An RPC from a remote player arrives: runs the [PunRPC] method on the view's object (PhotonMessageInfo.sender = from).
 	public static void DeliverRPC(PhotonPlayer from, PhotonView view, string method, params object[] args)
 	{

@@ -52,7 +52,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		static Application()
 		{

@@ -40,11 +40,9 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float spatialBlend;
 		public AudioRolloffMode rolloffMode;
-		public float minDistance = 1f;
 		public float maxDistance = 500f;
 		public float dopplerLevel = 1f;
 
@@ -112,12 +110,6 @@ namespace UnityEngine
 		{
 			Advance();
 			paused = true;
-		}
-
-		public void UnPause()
-		{
-			Advance();
-			paused = false;
 		}
 
 		public void Stop()

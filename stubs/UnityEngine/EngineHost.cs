@@ -381,11 +381,6 @@ namespace UnityEngine
 			});
 		}
 
-		public static void SetAxis(string axisName, float value)
-		{
-			Input.axes[axisName] = value;
-		}
-
 		// One GUI KeyDown event per character; '\n' is the Return key (down and up).
 		public static void TypeText(string text)
 		{
@@ -399,10 +394,7 @@ namespace UnityEngine
 						guiEvents.Add(new GuiInput { type = EventType.KeyUp, key = KeyCode.Return, position = guiMouse });
 					}
 					else
-					{
 						guiEvents.Add(new GuiInput { type = EventType.KeyDown, character = ch, position = guiMouse });
-						Input.typed += ch;
-					}
 				}
 			});
 		}

@@ -44,7 +44,6 @@ namespace UnityEngine
 		public static Color backgroundColor { get; set; }
 		public static Color contentColor { get; set; }
 		public static bool enabled { get; set; }
-		public static int depth { get; set; }
 
 		static GUI()
 		{
@@ -294,11 +293,6 @@ namespace UnityEngine
 		{
 			focusName = string.IsNullOrEmpty(name) ? null : name;
 			focusId = -1;
-		}
-
-		public static string GetNameOfFocusedControl()
-		{
-			return focusName != null ? focusName : "";
 		}
 
 		public static void Box(Rect position, string text)

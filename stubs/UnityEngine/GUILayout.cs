@@ -146,18 +146,6 @@ namespace UnityEngine
 			Next(Mathf.Max(0f, g.cursorX - g.x - Spacing), g.used);
 		}
 
-		public static void BeginVertical(params GUILayoutOption[] options)
-		{
-			Group g = Top;
-			Push(false, g.cursorX, g.cursorY, RemainingWidth(g), RemainingHeight(g), false);
-		}
-
-		public static void EndVertical()
-		{
-			Group g = Pop();
-			Next(g.used, Mathf.Max(0f, g.cursorY - g.y - Spacing));
-		}
-
 		// Fills the rest of the current group unless sized; the content inside starts at its top left, moved by the scroll.
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
 		{

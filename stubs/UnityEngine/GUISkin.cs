@@ -11,7 +11,6 @@ namespace UnityEngine
 		public GUIStyle window = new GUIStyle { name = "window", alignment = TextAnchor.UpperCenter, padding = new RectOffset(8, 8, 20, 8) };
 		public GUIStyle horizontalSlider = new GUIStyle { name = "horizontalslider" };
 		public GUIStyle horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" };
-		public GUIStyle scrollView = new GUIStyle { name = "scrollview" };
 		public GUIStyle[] customStyles = NewStyles(12);
 
 		static GUIStyle[] NewStyles(int count)

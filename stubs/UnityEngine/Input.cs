@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine API (UnityEngine): Input, the keys, axes, mouse and touches of this frame as the host
-// fed them (screen coordinates, y from the bottom).
+// Stand-in for the Unity engine API (UnityEngine): Input, the keys, mouse and touches of this frame as the host
+// fed them (screen coordinates, y from the bottom); a phone has no axes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,11 +35,9 @@ namespace UnityEngine
 		internal static readonly bool[] mouseDown = new bool[3];
 		internal static readonly bool[] mouseUp = new bool[3];
 		internal static Vector3 mouse;
-		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static readonly List<Touch> touchList = new List<Touch>();
 		// The finger that moves the simulated mouse, -1 when none.
 		internal static int mouseFinger = -1;
-		internal static string typed = "";
 
 		internal static void Clear()
 		{
@@ -49,10 +47,8 @@ namespace UnityEngine
 			for (int i = 0; i < 3; i++)
 				mouseHeld[i] = mouseDown[i] = mouseUp[i] = false;
 			mouse = Vector3.zero;
-			axes.Clear();
 			touchList.Clear();
 			mouseFinger = -1;
-			typed = "";
 		}
 
 		// Start of a frame: last frame's edges go, ended touches go, the others stand still.
@@ -62,7 +58,6 @@ namespace UnityEngine
 			up.Clear();
 			for (int i = 0; i < 3; i++)
 				mouseDown[i] = mouseUp[i] = false;
-			typed = "";
 			touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < touchList.Count; i++)
 			{
@@ -99,9 +94,7 @@ namespace UnityEngine
 
 		public static float GetAxis(string axisName)
 		{
-			float v;
-			axes.TryGetValue(axisName, out v);
-			return v;
+			return 0f;
 		}
 
 		public static bool GetMouseButtonDown(int button)
@@ -129,7 +122,5 @@ namespace UnityEngine
 		{
 			return touchList[index];
 		}
-
-		public static string inputString { get { return typed; } }
 	}
 }

@@ -22,12 +22,6 @@ namespace UnityEngine
 			set { m_extents = value * 0.5f; }
 		}
 
-		public Vector3 extents
-		{
-			get { return m_extents; }
-			set { m_extents = value; }
-		}
-
 		public Vector3 min { get { return center - m_extents; } }
 		public Vector3 max { get { return center + m_extents; } }
 
@@ -59,21 +53,6 @@ namespace UnityEngine
 			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 
-		// The Rigidbody on this object or the nearest parent.
-		public Rigidbody attachedRigidbody
-		{
-			get
-			{
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					Rigidbody r = t.GetComponent<Rigidbody>();
-					if (r != null)
-						return r;
-				}
-				return null;
-			}
-		}
-
 		internal static Vector3 LossyScale(Transform t)
 		{
 			Vector3 s = Vector3.one;
@@ -101,7 +80,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
 		public Vector3 velocity;
 	}
 
@@ -158,11 +136,6 @@ namespace UnityEngine
 				if (names[i] != null && names[i] == layerName)
 					return i;
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Length && names[layer] != null ? names[layer] : "";
 		}
 	}
 

@@ -58,20 +58,10 @@ namespace UnityEngine
 				return values.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			lock (values)
-				values.Remove(key);
-		}
-
 		public static void DeleteAll()
 		{
 			lock (values)
 				values.Clear();
-		}
-
-		public static void Save()
-		{
 		}
 	}
 }

@@ -24,11 +24,6 @@ namespace UnityEngine
 			set { m_direction = value.normalized; }
 		}
 
-		public Vector3 GetPoint(float distance)
-		{
-			return m_origin + m_direction * distance;
-		}
-
 		public override string ToString()
 		{
 			return "Origin: " + m_origin + ", Dir: " + m_direction;

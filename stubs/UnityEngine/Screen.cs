@@ -7,8 +7,6 @@ namespace UnityEngine
 
 		public static int height { get; internal set; }
 
-		public static float dpi { get { return 320f; } }
-
 		// -1 never sleeps, -2 follows the system setting.
 		public static int sleepTimeout { get; set; }
 

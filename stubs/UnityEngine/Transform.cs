@@ -108,13 +108,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
 		// A child by name, or a path of names separated by '/'; inactive children too.
 		public Transform Find(string name)
 		{
