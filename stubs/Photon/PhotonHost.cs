@@ -104,11 +104,6 @@ public static class PhotonHost
 		PhotonNetwork.ExecuteRpc(view, method, args, from);
 	}
 
-	public static void DeliverRPC(PhotonPlayer from, int viewID, string method, params object[] args)
-	{
-		PhotonNetwork.ExecuteRpc(PhotonView.Find(viewID), method, args, from);
-	}
-
 	// A serialized stream from the view's owner arrives: OnPhotonSerializeView with a reading stream over the values.
 	public static void DeliverStream(PhotonView view, params object[] values)
 	{

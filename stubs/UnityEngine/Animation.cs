@@ -183,14 +183,5 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop()
-		{
-			Advance();
-			foreach (AnimationState s in states.Values)
-			{
-				s.playing = false;
-				s.Rewind();
-			}
-		}
 	}
 }

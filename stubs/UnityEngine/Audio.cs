@@ -95,17 +95,6 @@ namespace UnityEngine
 			EngineHost.AddLog("sound: " + clip.name);
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null)
-				EngineHost.AddLog("sound: " + clip.name);
-		}
-
 		public void Pause()
 		{
 			Advance();

@@ -175,21 +175,6 @@ namespace UnityEngine
 			return DoButton(position, "");
 		}
 
-		public static bool Button(Rect position, Texture image, GUIStyle style)
-		{
-			return DoButton(position, "");
-		}
-
-		public static bool Button(Rect position, GUIContent content)
-		{
-			return DoButton(position, Text(content));
-		}
-
-		public static bool Button(Rect position, GUIContent content, GUIStyle style)
-		{
-			return DoButton(position, Text(content));
-		}
-
 		static bool DoButton(Rect position, string text)
 		{
 			string name;
@@ -310,11 +295,6 @@ namespace UnityEngine
 			DoStatic("Box", position, Text(content));
 		}
 
-		public static void Box(Rect position, GUIContent content, GUIStyle style)
-		{
-			DoStatic("Box", position, Text(content));
-		}
-
 		public static void Label(Rect position, string text)
 		{
 			DoStatic("Label", position, text);
@@ -323,16 +303,6 @@ namespace UnityEngine
 		public static void Label(Rect position, string text, GUIStyle style)
 		{
 			DoStatic("Label", position, text);
-		}
-
-		public static void Label(Rect position, GUIContent content)
-		{
-			DoStatic("Label", position, Text(content));
-		}
-
-		public static void Label(Rect position, GUIContent content, GUIStyle style)
-		{
-			DoStatic("Label", position, Text(content));
 		}
 
 		public static void DrawTexture(Rect position, Texture image)
@@ -352,11 +322,6 @@ namespace UnityEngine
 			string name;
 			NextId(out name);
 			Record("Window", screen, text);
-		}
-
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
-		{
-			return BeginScrollView(position, scrollPosition, viewRect, GUIStyle.none, GUIStyle.none);
 		}
 
 		// The scroll position is kept within the content; children are placed at position - scroll - viewRect origin.
