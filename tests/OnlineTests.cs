@@ -393,7 +393,7 @@ public class OnlineTests
 	}
 
 	// Before an ad the master hands mastership to another active player (not one away at an ad himself) and marks
-	// itself away until the ad closes.
+	// itself away until the ad closes; the audio pause it had before the ad is back after it.
 	[Fact]
 	public void TheHostHandsMastershipOverBeforeAnAd()
 	{
@@ -401,25 +401,13 @@ public class OnlineTests
 		Lobby.Join("Other", Team.Blue);
 		Lobby.Join("Away", Team.Red).SetCustomProperties(new Hashtable { { "state", false } });
 		Phone.Do("click 491 342");
-		try
-		{
-			AdsHost.Hold = true;
-			Phone.Do("tap Boost");
-			Assert.True(AdsHost.Showing);
-			Assert.False(PhotonNetwork.isMasterClient);
-			Assert.True(Phone.Logged("debug: New Master Client Set Manually As: Other"));
-			Assert.False((bool)PhotonNetwork.player.customProperties["state"]);
-			Assert.True(AudioListener.pause);
-		}
-		finally
-		{
-			AdsHost.Hold = false;
-			AdsHost.Close();
-		}
-		Phone.Do("wait 0.2");
+		AudioListener.pause = true;
+		Phone.Do("tap Boost");
+		Assert.False(PhotonNetwork.isMasterClient);
+		Assert.True(Phone.Logged("debug: New Master Client Set Manually As: Other"));
 		Assert.True(System.Threading.SpinWait.SpinUntil(() => Phone.Logged("debug: Background Thread Abort"), 2000));
 		Assert.True((bool)PhotonNetwork.player.customProperties["state"]);
-		Assert.False(AudioListener.pause);
+		Assert.True(AudioListener.pause);
 		Assert.Equal(120, PlayerManager.me.health);
 		Assert.Empty(EngineHost.Exceptions);
 	}

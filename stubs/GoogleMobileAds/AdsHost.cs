@@ -1,9 +1,10 @@
 // Host calls of the mobile ads SDK stand-in (not SDK API): a test can keep a shown ad on screen until it closes it.
 using System;
+using UnityEngine;
 
 public static class AdsHost
 {
-	// While true, Show raises only the opening; the ad stays on screen until Close.
+	// While true, Show raises only the opening; the ad stays on screen until Close. Else the user closes it on a later frame.
 	public static bool Hold;
 
 	static Action closing;
@@ -24,9 +25,8 @@ public static class AdsHost
 
 	internal static void Shown(Action close)
 	{
-		if (Hold)
-			closing = close;
-		else
-			close();
+		closing = close;
+		if (!Hold)
+			EngineHost.Later(Close);
 	}
 }

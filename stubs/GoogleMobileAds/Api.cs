@@ -1,5 +1,5 @@
-// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): ads load at once; Show raises opening, (reward,) closed (later when
-// AdsHost holds it) and logs a line. No real ads.
+// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): ads load at once; Show raises opening at once, (reward,) closed on
+// a later frame (or when AdsHost lets a held ad go) and logs a line. No real ads.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

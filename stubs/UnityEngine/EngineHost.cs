@@ -350,6 +350,12 @@ namespace UnityEngine
 			return false;
 		}
 
+		// The user's doing on a later frame (closing an ad on screen): it runs with the input of the frame after next.
+		internal static void Later(Action a)
+		{
+			inputNext.Add(a);
+		}
+
 		public static void KeyDown(KeyCode key)
 		{
 			inputNow.Add(() =>
