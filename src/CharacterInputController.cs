@@ -269,7 +269,7 @@ public class CharacterInputController : MonoBehaviour{
                         Player.ridingGiantManager.Animate(GiantState.Walk, "Walk");
                         Player.ridingGiantManager.SetAnimSpeed("Walk", speed / 4);} 
                     else
-                        Player.ridingGiantManager.Animate(GiantState.Walk, "Idle");
+                        Player.ridingGiantManager.Animate(GiantState.Idle, "Idle");
             }
             else{
                 Player.RotateSiegeWeaponYaw(moveX);

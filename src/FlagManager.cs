@@ -200,10 +200,10 @@ public class FlagManager : MonoBehaviour, IGUI
             var playerManager = playerView.GetComponent<NetworkManager>();
             if (CanBePickedUpBy(playerManager))
             {
-                OnPickup(playerManager);
-
                 BigFlag.SetActive(false);
                 SmallFlag.SetActive(playerManager.photonView.ownerId != PhotonNetwork.player.ID);
+
+                OnPickup(playerManager);
             }
         }
     }

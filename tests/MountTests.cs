@@ -236,10 +236,12 @@ public class MountTests
 		Assert.True(Me.isRidingGiant);
 		Assert.Single(Play.Sent("MountRPC"));
 
+		// He has stood still (Idle); walking starts the Walk clip and its steps.
 		Vector3 start = Me.transform.position;
 		Phone.Do("stick 0 1 1");
 		Assert.True(Vector3.Distance(start, Me.transform.position) > 1f);
 		Assert.True(Vector3.Distance(giant.transform.position, Me.transform.position) < 0.5f);
+		Assert.True(Phone.Logged("sound: giant_step"));
 
 		// A block and an enemy where the axe falls.
 		Vector3 axe = giant.damagePoint.position;

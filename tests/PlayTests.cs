@@ -340,6 +340,7 @@ public class PlayTests
 		Play.Stand(dropped.x + 2f, dropped.z, -90f);
 		Phone.Do("stick 0 1 0.3");
 		Assert.Equal(home, red.transform.position);
+		Assert.True(red.BigFlag.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
