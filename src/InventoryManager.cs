@@ -121,7 +121,9 @@ public class InventoryManager : MonoBehaviour, IGUI {
 		showBlockSelectionGUI = false;
 	}
 	
-	public void SelectItem(SelectableItem item) { SelectItem((int)item); }
+	public void SelectItem(SelectableItem item) {
+		SelectItem((int)item);
+	}
 
 	/// <summary>
 	/// Every path ends by telling the network manager the selected index, even after the nested

@@ -19,8 +19,7 @@ public static class MapRayIntersection
 
 	public static bool FarRaycast(Map map, Ray ray, ref float distance)
 	{
-		Vector3i hit, prevHit;
-		return Walk(map, ray, ref distance, out hit, out prevHit);
+		return Raycast(map, ray, ref distance);
 	}
 
 	static bool Walk(Map map, Ray ray, ref float distance, out Vector3i hit, out Vector3i prevHit)

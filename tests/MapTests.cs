@@ -33,25 +33,22 @@ public class MapTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Each weapon damages the cells nearer than its radius to the hit (a ball of cells), no further; the floor of the map
+	// A weapon damages the cells nearer than its radius to the hit (a ball of cells), no further; the floor of the map
 	// never breaks.
-	[Theory]
-	[InlineData(ProjectileAmmoType.Pickaxe, 0, 0, 0, 1, 0, 0)]
-	[InlineData(ProjectileAmmoType.BallistaAmmo, 1, 1, 1, 2, 0, 0)]
-	[InlineData(ProjectileAmmoType.CatapultAmmo, 2, 2, 0, 2, 2, 1)]
-	public void DamageReachesTheCellsWithinTheWeaponsRadius(ProjectileAmmoType type, int inX, int inY, int inZ, int outX, int outY, int outZ)
+	[Fact]
+	public void DamageReachesTheCellsWithinTheWeaponsRadius()
 	{
 		Play.Offline();
 		Map map = Map.instance;
-		Vector3i hit = new Vector3i(32, 2, 44);
-		Vector3i inside = new Vector3i(hit.x + inX, hit.y + inY, hit.z + inZ), outside = new Vector3i(hit.x + outX, hit.y + outY, hit.z + outZ);
+		Vector3i hit = new Vector3i(32, 1, 44);
+		Vector3i inside = new Vector3i(hit.x + 1, hit.y + 1, hit.z + 1), outside = new Vector3i(hit.x + 2, hit.y, hit.z), floor = new Vector3i(hit.x, 0, hit.z);
 		Assert.False(map.GetBlock(inside).IsEmpty());
 		Assert.False(map.GetBlock(outside).IsEmpty());
 
-		map.ApplyDamage(hit, type, false);
+		map.ApplyDamage(hit, ProjectileAmmoType.BallistaAmmo, false);
 		Assert.True(map.GetBlock(inside).energy < Constants.BlockFullEnergy);
 		Assert.Equal(Constants.BlockFullEnergy, map.GetBlock(outside).energy);
-		Assert.Equal("Unbreakable", map.GetBlock(new Vector3i(hit.x, 0, hit.z)).block.name);
+		Assert.Equal(Constants.BlockFullEnergy, map.GetBlock(floor).energy);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

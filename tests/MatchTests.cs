@@ -5,12 +5,6 @@ using Xunit;
 // The match around the play: countdown, timer and end, pause and team change, boost, rest break, game log.
 public class MatchTests
 {
-	// After consent was given: START GAME to an offline game on Old Ruins in the red team.
-	static void Offline()
-	{
-		Phone.Do("click START GAME", "click OFFLINE EXPLORER", "click Old Ruins", "click 491 342");
-	}
-
 	static bool ControlsOn()
 	{
 		return GameObject.Find("Move").GetComponent<EasyJoystick>().enable;
@@ -95,15 +89,9 @@ public class MatchTests
 	public void ChangeTeamWaitsTwentySecondsOnline(bool online, int wait, bool allowed)
 	{
 		if (online)
-		{
-			Lobby.Create("CAPTURE THE FLAG");
-			Phone.Do("click 491 342");
-		}
+			Play.Online();
 		else
-		{
-			Phone.Boot();
-			Phone.PlayOffline();
-		}
+			Play.Offline();
 		Phone.Do("wait " + wait, "key Escape", "click CHANGE TEAM");
 		Assert.Equal(!allowed, Phone.Shows("You can't switch teams this quickly"));
 		if (!allowed)
@@ -128,15 +116,9 @@ public class MatchTests
 	public void TheBoostAdBoostsForThreeMinutes(bool online)
 	{
 		if (online)
-		{
-			Lobby.Create("CAPTURE THE FLAG");
-			Phone.Do("click 491 342");
-		}
+			Play.Online();
 		else
-		{
-			Phone.Boot();
-			Phone.PlayOffline();
-		}
+			Play.Offline();
 		Assert.Equal(40, PlayerManager.me.health);
 		Phone.Do("tap Boost");
 		Assert.True(Phone.Logged("ad: rewarded shown"));
@@ -163,14 +145,13 @@ public class MatchTests
 	public void EveryFiveMinutesTheTiredPromptLeadsToAnAd(bool noAds)
 	{
 		Phone.Boot();
-		Phone.Do("click Allow");
 		if (noAds)
 		{
-			Phone.Do("click REMOVE ADS");
+			Phone.Do("click Allow", "click REMOVE ADS");
 			UnityEngine.Purchasing.StandardPurchasingModule.TestPaysNextPurchase = true;
 			Phone.Do("click BUY");
 		}
-		Offline();
+		Phone.PlayOffline();
 		EngineHost.FrameTime = 0.5f;
 		Phone.Do("wait 290");
 		Assert.False(Phone.Shows("YOU ARE TIRED!"));

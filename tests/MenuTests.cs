@@ -12,17 +12,6 @@ using Xunit;
 // and the AudioManager's public calls.
 public class MenuTests
 {
-	public static GuiControl Control(string text)
-	{
-		return EngineHost.Controls.FirstOrDefault(c => c.text == text);
-	}
-
-	public static void Click(GuiControl c, float fraction = 0.5f)
-	{
-		Assert.NotNull(c);
-		Phone.Do("click " + (c.rect.x + c.rect.width * fraction) + " " + c.rect.center.y);
-	}
-
 	[Theory]
 	[InlineData("Allow", 1, true)]
 	[InlineData("Don't Allow", -1, false)]
@@ -87,14 +76,14 @@ public class MenuTests
 		Phone.Boot();
 		Phone.Do("click Allow", "click 1216 54");
 		Assert.True(Phone.Shows("LOOK SPEED"));
-		Click(EngineHost.Controls.First(c => c.kind == "Toggle"));
+		Phone.Click(EngineHost.Controls.First(c => c.kind == "Toggle"));
 		Assert.True(AudioListener.pause);
 		Assert.Equal(0, PlayerPrefs.GetInt("IsSoundOn"));
-		Click(EngineHost.Controls.First(c => c.kind == "HorizontalSlider"), 0.999f);
+		Phone.Click(EngineHost.Controls.First(c => c.kind == "HorizontalSlider"), 0.999f);
 		Assert.Equal(5f, PlayerPrefs.GetFloat("Sensitivity"), 1);
-		Click(EngineHost.Controls.First(c => c.kind == "HorizontalSlider"), 0f);
+		Phone.Click(EngineHost.Controls.First(c => c.kind == "HorizontalSlider"), 0f);
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("Sensitivity"), 1);
-		Click(EngineHost.Controls.First(c => c.kind == "Toggle"));
+		Phone.Click(EngineHost.Controls.First(c => c.kind == "Toggle"));
 		Assert.False(AudioListener.pause);
 		Phone.Do("click BACK");
 		Assert.True(Phone.Shows("START GAME"));

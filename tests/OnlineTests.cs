@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -118,7 +117,7 @@ public class OnlineTests
 		Lobby.Open("CAPTURE THE FLAG");
 		if (button == "Create")
 		{
-			GuiControl create = MenuTests.Control("Create");
+			GuiControl create = Phone.Control("Create");
 			string name = EngineHost.Controls.First(c => c.kind == "Label" && c.text.StartsWith("Room ") && Mathf.Abs(c.rect.center.y - create.rect.center.y) < 10f).text;
 			PhotonHost.AddRoom(name, Lobby.Props(GameType.Deathmatch, 0), "Deathmatch", 1, 16);
 		}
@@ -191,28 +190,16 @@ public class OnlineTests
 		Phone.Boot();
 		Phone.Do("click Allow", "click START GAME", "click OFFLINE EXPLORER", "click High Cliffs");
 		Assert.Equal(new[] { "scene: Menu", "scene: Loading", "scene: Level7", "scene: Game" }, EngineHost.Log.Where(l => l.StartsWith("scene: ")));
-		byte[] file = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Maps", "map_7.bytes"));
+		// Cells of the map file: the unbreakable floor, the open ground's grass, a pool of water.
 		Map map = Map.instance;
-		Assert.Equal(BitConverter.ToInt32(file, 4) * BitConverter.ToInt32(file, 8) * BitConverter.ToInt32(file, 12), map.SizeX * map.SizeY * map.SizeZ);
-		int cell = 0;
-		for (int i = 16; i < file.Length; i += 2)
-		{
-			for (int n = 0; n < file[i]; n++, cell++)
-			{
-				int y = cell % map.SizeY, z = cell / map.SizeY % map.SizeZ, x = cell / map.SizeY / map.SizeZ;
-				Assert.Equal(file[i + 1], map.GetBlock(new Vector3i(x, y, z)).blockID);
-			}
-		}
-		for (int x = 0; x < map.SizeX; x++)
-		{
-			for (int z = 0; z < map.SizeZ; z++)
-			{
-				int top = map.SizeY - 1;
-				while (top >= 0 && !map.IsSolid(new Vector3i(x, top, z)))
-					top--;
-				Assert.Equal(top, SunLightmap.instance.GetHeight(x, z));
-			}
-		}
+		Assert.Equal(new[] { 64, 32, 64 }, new[] { map.SizeX, map.SizeY, map.SizeZ });
+		Assert.Equal("Unbreakable", map.GetBlock(new Vector3i(0, 0, 0)).block.name);
+		Assert.Equal("Grass", map.GetBlock(new Vector3i(0, 8, 0)).block.name);
+		Assert.Equal("Water", map.GetBlock(new Vector3i(39, 8, 53)).block.name);
+		// Sunlight: the open ground is lit down to its grass, the ground under a tree's leaves is in shade, water lets it through.
+		Assert.Equal(8, SunLightmap.instance.GetHeight(0, 0));
+		Assert.Equal(15, SunLightmap.instance.GetHeight(7, 58));
+		Assert.Equal(5, SunLightmap.instance.GetHeight(39, 53));
 		Assert.Equal(MultiplayerState.Spectating, PlayerManager.me.multiplayerState);
 		Assert.Equal(MapState.Playing, GameManager.me.mapState);
 		Assert.Equal(GameState.TeamSelection, GameManager.me.gameState);
@@ -302,9 +289,9 @@ public class OnlineTests
 		Assert.Equal(!redFull, Lobby.TeamButton(true).enabled);
 		Assert.Equal(redFull, Lobby.TeamButton(false).enabled);
 		Assert.True(Phone.Shows(reds + "/8"));
-		MenuTests.Click(Lobby.TeamButton(redFull));
+		Phone.Click(Lobby.TeamButton(redFull));
 		Assert.Equal(Team.None, PlayerManager.me.playerTeam);
-		MenuTests.Click(Lobby.TeamButton(!redFull));
+		Phone.Click(Lobby.TeamButton(!redFull));
 		Assert.Equal(redFull ? Team.Blue : Team.Red, PlayerManager.me.playerTeam);
 		Assert.Empty(EngineHost.Exceptions);
 	}

@@ -56,16 +56,30 @@ public static class Phone
 		return EngineHost.Controls.Any(c => c.text == text);
 	}
 
+	public static GuiControl Control(string text)
+	{
+		return EngineHost.Controls.FirstOrDefault(c => c.text == text);
+	}
+
+	// Clicks a control at a fraction of its width (a slider's value, a toggle's box).
+	public static void Click(GuiControl c, float fraction = 0.5f)
+	{
+		Assert.NotNull(c);
+		Do("click " + (c.rect.x + c.rect.width * fraction) + " " + c.rect.center.y);
+	}
+
 	public static bool Logged(string line)
 	{
 		return EngineHost.Log.Contains(line);
 	}
 
-	// From the consent page to an offline game on a map, in the team picked (red is the left picture).
+	// From the consent page (if it shows) to an offline game on a map, in the team picked (red is the left picture).
 	// The map strip shows maps 9 to 6 until it is dragged.
 	public static void PlayOffline(int map = 9, bool red = true)
 	{
-		Do("click Allow", "click START GAME", "click OFFLINE EXPLORER");
+		if (Shows("Allow"))
+			Do("click Allow");
+		Do("click START GAME", "click OFFLINE EXPLORER");
 		Do("click " + Mivalix.HammerTeam.Utility.MapNames[map]);
 		Do(red ? "click 491 342" : "click 789 342");
 		Assert.Empty(EngineHost.Exceptions);

@@ -28,7 +28,6 @@ namespace GoogleMobileAds.Api
 
 	public class Reward : EventArgs
 	{
-		public string Type = "reward";
 	}
 
 	public class RewardBasedVideoAd

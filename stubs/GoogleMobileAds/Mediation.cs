@@ -36,12 +36,10 @@ namespace GoogleMobileAds.Api.Mediation.Vungle
 	public static class Vungle
 	{
 		public static VungleConsent? consent;
-		public static string consentMessageVersion;
 
 		public static void UpdateConsentStatus(VungleConsent consentStatus, string consentMessageVersion)
 		{
 			consent = consentStatus;
-			Vungle.consentMessageVersion = consentMessageVersion;
 		}
 	}
 }

@@ -6,12 +6,10 @@ using UnityEngine;
 public class AndroidPermissionCallback
 {
 	internal readonly Action<string> onGranted;
-	internal readonly Action<string> onDenied;
 
 	public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback)
 	{
 		onGranted = onGrantedCallback;
-		onDenied = onDeniedCallback;
 	}
 }
 

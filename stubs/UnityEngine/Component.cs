@@ -45,11 +45,6 @@ namespace UnityEngine
 		{
 			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.SendMessage(methodName, value, options);
-		}
 	}
 
 	public class Behaviour : Component

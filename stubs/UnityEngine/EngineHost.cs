@@ -105,15 +105,10 @@ namespace UnityEngine
 			return go;
 		}
 
-		public static void SetScreenSize(int width, int height)
+		public static void Boot(string scene, int width = 1280, int height = 720)
 		{
 			Screen.width = width;
 			Screen.height = height;
-		}
-
-		public static void Boot(string scene, int width = 1280, int height = 720)
-		{
-			SetScreenSize(width, height);
 			Load(new SceneLoad { name = scene });
 		}
 
@@ -272,7 +267,7 @@ namespace UnityEngine
 			inputNow.Add(() =>
 			{
 				Input.touchList.RemoveAll(t => t.fingerId == finger);
-				Input.touchList.Add(new Touch { fingerId = finger, position = screenPos, phase = TouchPhase.Began, tapCount = 1 });
+				Input.touchList.Add(new Touch { fingerId = finger, position = screenPos, phase = TouchPhase.Began });
 				if (Input.mouseFinger < 0)
 				{
 					Input.mouseFinger = finger;
@@ -336,20 +331,6 @@ namespace UnityEngine
 			});
 		}
 
-		// Clicks the centre of the enabled control of the last Repaint pass whose text is this.
-		public static bool ClickText(string text)
-		{
-			foreach (GuiControl c in controls)
-			{
-				if (c.enabled && c.text == text)
-				{
-					Click(c.rect.x + c.rect.width / 2f, c.rect.y + c.rect.height / 2f);
-					return true;
-				}
-			}
-			return false;
-		}
-
 		// The user's doing on a later frame (closing an ad on screen): it runs with the input of the frame after next.
 		internal static void Later(Action a)
 		{
@@ -363,16 +344,6 @@ namespace UnityEngine
 				if (Input.held.Add(key))
 					Input.down.Add(key);
 				guiEvents.Add(new GuiInput { type = EventType.KeyDown, key = key, position = guiMouse });
-			});
-		}
-
-		public static void KeyUp(KeyCode key)
-		{
-			inputNow.Add(() =>
-			{
-				if (Input.held.Remove(key))
-					Input.up.Add(key);
-				guiEvents.Add(new GuiInput { type = EventType.KeyUp, key = key, position = guiMouse });
 			});
 		}
 

@@ -42,14 +42,12 @@ namespace UnityEngine
 
 		public static Color color { get; set; }
 		public static Color backgroundColor { get; set; }
-		public static Color contentColor { get; set; }
 		public static bool enabled { get; set; }
 
 		static GUI()
 		{
 			color = Color.white;
 			backgroundColor = Color.white;
-			contentColor = Color.white;
 			enabled = true;
 		}
 
@@ -81,7 +79,6 @@ namespace UnityEngine
 			enabled = true;
 			color = Color.white;
 			backgroundColor = Color.white;
-			contentColor = Color.white;
 			s_skin = DefaultSkin;
 			clips.Clear();
 			clips.Add(new Clip { offset = Vector2.zero, rect = new Rect(0f, 0f, Screen.width, Screen.height) });

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public class GUISkin : Object
 	{
 		public GUIStyle box = new GUIStyle { name = "box", alignment = TextAnchor.UpperCenter, padding = new RectOffset(4, 4, 4, 4) };
-		public GUIStyle label = new GUIStyle { name = "label", padding = new RectOffset(2, 2, 1, 2), wordWrap = true };
+		public GUIStyle label = new GUIStyle { name = "label", padding = new RectOffset(2, 2, 1, 2) };
 		public GUIStyle button = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter, padding = new RectOffset(6, 6, 3, 3) };
 		public GUIStyle toggle = new GUIStyle { name = "toggle" };
 		public GUIStyle textField = new GUIStyle { name = "textfield", padding = new RectOffset(3, 3, 3, 3) };

@@ -61,11 +61,9 @@ namespace UnityEngine
 		public int fontSize;
 		public TextAnchor alignment;
 		public RectOffset padding = new RectOffset();
-		public RectOffset margin = new RectOffset();
 		public Vector2 contentOffset;
 		public float fixedWidth;
 		public float fixedHeight;
-		public bool wordWrap;
 		public GUIStyleState normal = new GUIStyleState();
 
 		public GUIStyle()
@@ -78,11 +76,9 @@ namespace UnityEngine
 			fontSize = other.fontSize;
 			alignment = other.alignment;
 			padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
-			margin = new RectOffset(other.margin.left, other.margin.right, other.margin.top, other.margin.bottom);
 			contentOffset = other.contentOffset;
 			fixedWidth = other.fixedWidth;
 			fixedHeight = other.fixedHeight;
-			wordWrap = other.wordWrap;
 			normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
 		}
 

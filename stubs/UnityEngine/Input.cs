@@ -22,8 +22,6 @@ namespace UnityEngine
 		public Vector2 deltaPosition { get; set; }
 
 		public TouchPhase phase { get; set; }
-
-		public int tapCount { get; set; }
 	}
 
 	public static class Input

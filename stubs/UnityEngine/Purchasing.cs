@@ -68,7 +68,6 @@ namespace UnityEngine.Purchasing
 	public class Product
 	{
 		public ProductDefinition definition { get; private set; }
-		public bool hasReceipt { get; internal set; }
 
 		internal Product(ProductDefinition definition)
 		{
@@ -85,8 +84,6 @@ namespace UnityEngine.Purchasing
 			foreach (ProductDefinition d in definitions)
 				products.Add(new Product(d));
 		}
-
-		public Product[] all { get { return products.ToArray(); } }
 
 		public Product WithID(string id)
 		{
@@ -133,7 +130,6 @@ namespace UnityEngine.Purchasing
 
 	public interface IStoreController
 	{
-		ProductCollection products { get; }
 		void InitiatePurchase(string productId);
 		void InitiatePurchase(Product product);
 	}
@@ -164,14 +160,13 @@ namespace UnityEngine.Purchasing
 		class Store : IStoreController, IExtensionProvider, IAppleExtensions
 		{
 			readonly IStoreListener listener;
+			readonly ProductCollection products;
 
 			public Store(IStoreListener listener, ProductCollection products)
 			{
 				this.listener = listener;
 				this.products = products;
 			}
-
-			public ProductCollection products { get; private set; }
 
 			public void InitiatePurchase(string productId)
 			{
@@ -191,7 +186,6 @@ namespace UnityEngine.Purchasing
 				{
 					StandardPurchasingModule.TestPaysNextPurchase = false;
 					EngineHost.AddLog("store: " + product.definition.id + " paid (test)");
-					product.hasReceipt = true;
 					listener.ProcessPurchase(new PurchaseEventArgs(product));
 					return;
 				}

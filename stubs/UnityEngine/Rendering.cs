@@ -13,7 +13,6 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public Shader shader;
-		public Texture mainTexture;
 		public Vector2 mainTextureOffset;
 		public Vector2 mainTextureScale = Vector2.one;
 
@@ -27,7 +26,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			shader = source.shader;
-			mainTexture = source.mainTexture;
 			mainTextureOffset = source.mainTextureOffset;
 			mainTextureScale = source.mainTextureScale;
 			foreach (KeyValuePair<string, Color> c in source.colors)
