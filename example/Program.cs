@@ -12,8 +12,8 @@ namespace Example
 	{
 		const string Help =
 @"commands (one a line; each runs 0.2 s of frames after its input):
-  click <text>             click the GUI control with this text (a line break in it may be typed as a space;
-                           a caption such as a map's name clicks the button nearest to it)
+  click <text>             click a visible point of the GUI control with this text (a line break in it may be
+                           typed as a space; a caption such as a map's name clicks the button nearest to it)
   click <x> <y>            click at a GUI point (pixels, y from the top)
   tap <button>             touch an on-screen button for one frame: Jump Action AlterAction Up Down Left Right
                            Background Talk Dismount Boost
@@ -141,7 +141,7 @@ namespace Example
 			{
 				if (c.enabled && c.kind != "Label" && string.Equals(Flat(c.text), text, StringComparison.OrdinalIgnoreCase))
 				{
-					EngineHost.Click(c.rect.center.x, c.rect.center.y);
+					EngineHost.Click(c.visible.center.x, c.visible.center.y);
 					return true;
 				}
 			}
@@ -156,7 +156,7 @@ namespace Example
 						best = b;
 				if (best != null)
 				{
-					EngineHost.Click(best.rect.center.x, best.rect.center.y);
+					EngineHost.Click(best.visible.center.x, best.visible.center.y);
 					return true;
 				}
 			}
@@ -231,7 +231,7 @@ namespace Example
 				string text = Flat(c.text);
 				if (text.Length > 70)
 					text = text.Substring(0, 67) + "...";
-				s.Append("  ").Append(c.kind).Append(text.Length > 0 ? " \"" + text + "\"" : "").Append(" @").Append(R(c.rect)).Append(c.enabled ? "" : " (off)").Append('\n');
+				s.Append("  ").Append(c.kind).Append(text.Length > 0 ? " \"" + text + "\"" : "").Append(" @").Append(R(c.rect)).Append(c.kind == "Toggle" ? (c.on ? " on" : " off") : "").Append(c.enabled ? "" : " (off)").Append('\n');
 			}
 
 			// The touch plugin's stick and buttons that are on.

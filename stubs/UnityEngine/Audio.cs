@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine API (UnityEngine): AudioClip, AudioSource, AudioListener, AudioRolloffMode (no sound).
-// A source plays for its clip's length and each play is written to the host log as "sound: <clip name>".
+// A source plays for its clip's length and each play heard (not while AudioListener.pause) is written to the host log as
+// "sound: <clip name>".
 namespace UnityEngine
 {
 	public enum AudioRolloffMode
@@ -91,7 +92,8 @@ namespace UnityEngine
 			playing = true;
 			paused = false;
 			position = 0f;
-			EngineHost.AddLog("sound: " + clip.name);
+			if (!AudioListener.pause)
+				EngineHost.AddLog("sound: " + clip.name);
 		}
 
 		public void Pause()

@@ -10,8 +10,12 @@ namespace UnityEngine
 	{
 		public string kind;
 		public Rect rect;
+		// The part of rect inside its scroll view or window and the screen.
+		public Rect visible;
 		public string text;
 		public bool enabled;
+		// A toggle's tick.
+		public bool on;
 
 		public override string ToString()
 		{
@@ -117,12 +121,17 @@ namespace UnityEngine
 		// Children of a window or scroll view: their local origin (screen coords) and what stays visible.
 		internal static void PushClip(Vector2 offset, Rect screenRect)
 		{
+			clips.Add(new Clip { offset = offset, rect = Visible(screenRect) });
+		}
+
+		static Rect Visible(Rect screenRect)
+		{
 			Rect p = Top.rect;
 			float x0 = Mathf.Max(p.xMin, screenRect.xMin);
 			float y0 = Mathf.Max(p.yMin, screenRect.yMin);
 			float x1 = Mathf.Min(p.xMax, screenRect.xMax);
 			float y1 = Mathf.Min(p.yMax, screenRect.yMax);
-			clips.Add(new Clip { offset = offset, rect = new Rect(x0, y0, Mathf.Max(0f, x1 - x0), Mathf.Max(0f, y1 - y0)) });
+			return new Rect(x0, y0, Mathf.Max(0f, x1 - x0), Mathf.Max(0f, y1 - y0));
 		}
 
 		internal static void PopClip()
@@ -138,11 +147,11 @@ namespace UnityEngine
 			return ++controlId;
 		}
 
-		static void Record(string kind, Rect screen, string text)
+		static void Record(string kind, Rect screen, string text, bool on = false)
 		{
 			if (recording == null || !screen.Overlaps(Top.rect))
 				return;
-			recording.Add(new GuiControl { kind = kind, rect = screen, text = text != null ? text : "", enabled = enabled });
+			recording.Add(new GuiControl { kind = kind, rect = screen, visible = Visible(screen), text = text != null ? text : "", enabled = enabled, on = on });
 		}
 
 		// A mouse event of this type inside the control and inside what is visible of it.
@@ -196,7 +205,7 @@ namespace UnityEngine
 			string name;
 			NextId(out name);
 			Rect r = ToScreen(position);
-			Record("Toggle", r, text);
+			Record("Toggle", r, text, value);
 			if (MouseIn(r, EventType.MouseDown))
 			{
 				Event.current.Use();
