@@ -108,6 +108,7 @@ namespace Example
 			inventory.pickaxe = pickaxe;
 			inventory.mace = mace;
 			inventory.items = Texs("item_pickaxe", "item_block", "item_blocks", "item_sword", "item_bow", "item_mace");
+			inventory.selectedItemBackground = Tex("item_selected");
 
 			PlayerManager player = root.AddComponent<PlayerManager>();
 			CharacterInputController input = root.AddComponent<CharacterInputController>();

@@ -39,7 +39,7 @@ public class Constants
 	/// 7 × 86400 seconds.
 	/// </summary>
 	public const int NotificationDelayOneWeek = 604800;
-	public const int NotificationDelayTwoWeeks = 1296000;
+	public const int NotificationDelayTwoWeeks = 1209600;
 	/// <summary>
 	/// 30 × 86400 seconds.
 	/// </summary>

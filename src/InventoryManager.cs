@@ -94,9 +94,8 @@ public class InventoryManager : MonoBehaviour, IGUI {
 
 		if (showInventoryGUI) {
 			for (int i = 0; i < itemRects.Length; i++) {
-				// Both branches draw the same texture; selectedItemBackground is not used here.
 				if (i == (int)selectedItem) {
-					GUI.DrawTexture(itemRects[i], items[i]);
+					GUI.DrawTexture(itemRects[i], selectedItemBackground);
 				}
 				GUI.DrawTexture(itemRects[i], items[i]);
 			}
@@ -126,8 +125,8 @@ public class InventoryManager : MonoBehaviour, IGUI {
 	}
 
 	/// <summary>
-	/// Every path ends by telling the network manager the selected index, even after the nested
-	/// SelectItem calls.
+	/// Every path ends by telling the network manager the item now selected, so after a nested
+	/// SelectItem call the last update matches it.
 	/// </summary>
 	public void SelectItem(int i) {
 		selectedItem = (SelectableItem)i;
@@ -205,7 +204,7 @@ public class InventoryManager : MonoBehaviour, IGUI {
 				break;
 		}
 		
-		GameManager.me.networkManager.SelectItem(i);
+		GameManager.me.networkManager.SelectItem((int)selectedItem);
 	}
 	
 	public void ToggleBlockSelectionGUI(bool isOn) {

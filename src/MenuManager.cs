@@ -539,10 +539,10 @@ public class MenuManager : MonoBehaviour, IGUI {
                     Mivalix.Ads.AdManager.interstitialDelay = Int32.Parse(doc.DocumentElement.SelectSingleNode("cc").SelectSingleNode("adperiodsec").InnerText);
                 } catch {
                 }
-
-                www.Dispose();
-                www = null;
             }
+
+            www.Dispose();
+            www = null;
 
             once = false;
         }
@@ -764,7 +764,7 @@ public class MenuManager : MonoBehaviour, IGUI {
         if (GUI.Button(new Rect(DGUI.GridWidth * 2f, DGUI.GridHeight * 1f, DGUI.GridWidth * 5f, DGUI.GridHeight * 2f), "BACK")) {
             Utility.PlayClickSFX();
             PlayerPrefs.SetInt("IsSoundOn", isSoundOn ? 1 : 0);
-            PlayerPrefs.SetInt("IsMusicOn", isMusicOn ? 1 : 0);
+            PlayerPrefs.SetInt("IsMusicOn", isMusicOn ? 0 : 1);
             PlayerPrefs.SetFloat("Sensitivity", sensitivity);
             menuState = MenuState.Menu;
         }

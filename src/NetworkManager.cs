@@ -618,8 +618,8 @@ public class NetworkManager : Photon.MonoBehaviour
             int xAmount = 2, yAmount = 2;
             if (!PhotonNetwork.offlineMode)
             {
-                xAmount = Constants.InGodMode ? (boostMode ? 2 : 1) : 1;
-                yAmount = Constants.InGodMode ? 1 : 0;
+                xAmount = godMode ? (boostMode ? 2 : 1) : 1;
+                yAmount = godMode ? 1 : 0;
             }
             for (int j = -xAmount; j <= xAmount; j++)
             {

@@ -111,6 +111,11 @@ public class CombatTests
 		Assert.Equal((byte)ProjectileAmmoType.Arrow, damage[0].args[3]);
 		Vector3i cell = new Vector3i((int)damage[0].args[0], (int)damage[0].args[1], (int)damage[0].args[2]);
 		Assert.Equal(Constants.BlockFullEnergy - Constants.DamageArrowToMap, Map.instance.GetBlock(cell).energy);
+
+		// A heroes-mode enemy's shot shows here with his spread, though this phone plays unboosted.
+		int arrows = Object.FindObjectsOfType<ProjectileAmmoManager>().Length;
+		PhotonHost.DeliverRPC(Play.Owner(enemy), enemy.GetComponent<PhotonView>(), "ShootArrowRPC", 32.5f, 10f, 36.5f, 0f, -90f, 0f, -1f, 0f, 0f, true, false);
+		Assert.Equal(arrows + 5, Object.FindObjectsOfType<ProjectileAmmoManager>().Length);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

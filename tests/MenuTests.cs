@@ -88,6 +88,7 @@ public class MenuTests
 		Phone.Do("click BACK");
 		Assert.True(Phone.Shows("START GAME"));
 		Assert.Equal(1, PlayerPrefs.GetInt("IsSoundOn"));
+		Assert.Equal(1, PlayerPrefs.GetInt("IsMusicOn"));
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("Sensitivity"), 1);
 		Phone.Do("click 1216 54", "key Escape");
 		Assert.True(Phone.Shows("START GAME"));

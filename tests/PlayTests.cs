@@ -142,7 +142,7 @@ public class PlayTests
 	[Fact]
 	public void HotbarSlotsSelectTheItemsAndTheBlockWindowPicksABlock()
 	{
-		Play.Offline();
+		Play.Online();
 		Phone.Do(Play.Slot(3));
 		Assert.Equal(SelectableItem.Sword, InventoryManager.me.selectedItem);
 		Assert.True(InventoryManager.me.sword.activeSelf);
@@ -165,6 +165,12 @@ public class PlayTests
 		Assert.Equal(SelectableItem.QuickBlock, InventoryManager.me.selectedItem);
 		Assert.Equal("Grass", Me.GetSelectedBlock().name);
 		Assert.False(Phone.Shows("Inventory"));
+
+		// The window's own slot closes it and takes the block in hand; the others are told that item last.
+		Phone.Do(Play.Slot(2), Play.Slot(2));
+		Assert.False(Phone.Shows("Inventory"));
+		Assert.Equal(SelectableItem.QuickBlock, InventoryManager.me.selectedItem);
+		Assert.Equal((int)SelectableItem.QuickBlock, Play.Sent("SelectItemRPC").Last().args[0]);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
