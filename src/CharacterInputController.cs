@@ -76,9 +76,7 @@ public class CharacterInputController : MonoBehaviour{
         actionButton = GameObject.Find("Action").GetComponent<EasyButton>();
         alterActionButton = GameObject.Find("AlterAction").GetComponent<EasyButton>();
         jumpButton = GameObject.Find("Jump").GetComponent<EasyButton>();
-        // PlayerPrefs.GetFloat returns 0 for a missing key, and that value zeroes every touch look
-        // delta.
-        sensitivity = PlayerPrefs.GetFloat("Sensitivity");
+        sensitivity = PlayerPrefs.GetFloat("Sensitivity", 1.7f);
     }
 
     private void Update(){

@@ -41,6 +41,14 @@ public class DragonManager : Photon.MonoBehaviour
 		}
 	}
 
+	public bool IsLanded
+	{
+		get
+		{
+			return (landState == ReadyState.Landed);
+		}
+	}
+
 	public DragonState DragonState
 	{
 		get
@@ -66,6 +74,8 @@ public class DragonManager : Photon.MonoBehaviour
 		this.landPosition = actualPos;
 		this.correctPos = actualPos;
 		this.landingTarget = actualLandingTarget;
+		this.rider = null;
+		this.riderView = null;
 		if (actualOwnerId != 0)
 		{
 			this.rider = PhotonPlayer.Find(actualOwnerId);
@@ -209,9 +219,9 @@ public class DragonManager : Photon.MonoBehaviour
 
 	public void Mount(PlayerManager playerManager)
 	{
-		this.ownerId = PhotonNetwork.player.ID; // change the owner to the mounted player
 		if (this.landState == ReadyState.Landed)
 		{
+			this.ownerId = PhotonNetwork.player.ID; // change the owner to the mounted player
 			dragonCam.SetActive(true);
 			this.rider = PhotonNetwork.player;
 			this.riderView = playerManager.GetComponent<PhotonView>();

@@ -224,6 +224,8 @@ public class FlagManager : MonoBehaviour, IGUI
     {
         carryingPlayer = null;
         transform.position = homePosition;
+        BigFlag.SetActive(true);
+        SmallFlag.SetActive(false);
     }
 
     [PunRPC]
@@ -259,6 +261,7 @@ public class FlagManager : MonoBehaviour, IGUI
 
     private void OnPickup(NetworkManager player)
     {
+        returnTimer = -1;
         if (player.networkTeam == flagTeam) // own team returns the flag to its base
         {
             if (!IsHome())

@@ -563,11 +563,12 @@ public class GameManager : MonoBehaviour, IGUI
 			PlayerManager.me.Animate(PlayerState.Idle, "Idle");
 		}
 
-		// The master works out the deathmatch winner again before broadcasting, replacing the
-		// value it was passed.
+		// In deathmatch modes the master works out the winner again before broadcasting,
+		// replacing the value it was passed.
 		if (PhotonNetwork.isMasterClient)
 		{
-			FindWinnerInDeathmatchGame();
+			if (gameType == GameType.Deathmatch || gameType == GameType.HeroDeathmatch)
+				FindWinnerInDeathmatchGame();
 			networkManager.EndGame(winner, winningPlayer);
 		}
         StartCoroutine(RequestDelayedInterstitial(3));

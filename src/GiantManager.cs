@@ -86,6 +86,8 @@ public class GiantManager : Photon.MonoBehaviour {
 	public void RePosition(int actualOwnerId, Vector3 actualPos) {
 		ownerId = actualOwnerId;
 		correctPos = actualPos;
+		rider = null;
+		riderView = null;
 
 		if (actualOwnerId != 0) {
 			rider = PhotonPlayer.Find(actualOwnerId);

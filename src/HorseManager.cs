@@ -64,6 +64,8 @@ public class HorseManager : Photon.MonoBehaviour {
 	public void RePosition(int actualOwnerId, Vector3 actualPos) {
 		ownerId = actualOwnerId;
 		correctPos = actualPos;
+		rider = null;
+		riderView = null;
 
 		if (actualOwnerId != 0) {
 			rider = PhotonPlayer.Find(actualOwnerId);

@@ -607,7 +607,7 @@ public class PlayerManager : MonoBehaviour, IGUI
 
         // All mounts are left before physics and controls are switched off, so each dismount can
         // still restore camera, model and collider.
-        if (this.targetSiegeWeaponManager != null && this.targetSiegeWeaponManager.IsMounted())
+        if (this.ridingSiegeWeaponManager != null)
         {
             this.DismountSiegeWeapon();
         }
@@ -1046,6 +1046,7 @@ public class PlayerManager : MonoBehaviour, IGUI
             this.ridingSiegeWeaponManager.Dismount();
             this.ridingSiegeWeaponManager.DisableSiegeWeaponCamera();
             this.ridingSiegeWeaponManager.networkManager.DismountSiegeWeapon();
+            this.ridingSiegeWeaponManager = null;
         }
 
         this.StopAllActionAnimations();
@@ -1077,9 +1078,9 @@ public class PlayerManager : MonoBehaviour, IGUI
 
     public void MountDragon()
     {
-        // A mount is refused while another rider holds it. These mount methods assume a target is
-        // set and are reached only through the action handlers that check it.
-        if (!this.targetDragonManager.IsMounted)
+        // A mount is refused while another rider holds it or it has not landed. These mount methods
+        // assume a target is set and are reached only through the action handlers that check it.
+        if (!this.targetDragonManager.IsMounted && this.targetDragonManager.IsLanded)
         {
             this.inventoryManager.SelectItem(SelectableItem.Pickaxe);
             this.ridingDragonManager = this.targetDragonManager;
@@ -1474,7 +1475,7 @@ public class PlayerManager : MonoBehaviour, IGUI
         this.targetHorseManager = horseHit.collider.transform.root.GetComponent<HorseManager>();
         this.targetSiegeWeaponManager = null;
         this.targetDragonManager = null;
-        this.targetDragonManager = null;
+        this.targetGiantManager = null;
         this.targetNetworkManager = null;
 
         targetType = TargetType.Horse;
@@ -1800,7 +1801,7 @@ public class PlayerManager : MonoBehaviour, IGUI
                     break;
             }
 
-            if (team == Team.Red)
+            if (team == Team.Red || team == Team.None)
             {
                 warriorRenderer.material = this.warriorRed;
                 respawnTime = 4f;

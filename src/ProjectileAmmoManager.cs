@@ -48,14 +48,13 @@ public class ProjectileAmmoManager : MonoBehaviour
 			this.vy += this.gravity * Time.deltaTime;
 			transform.position += (vx + vy) * Time.deltaTime;
 
-			// The raycast below uses this forward, so reverse also flips the direction the hit
-			// probe looks.
+			// reverse flips only the model; the hit probe below looks along the flight.
 			transform.forward = ((vx + vy).normalized) * (reverse ? -1 : 1);
 
 			Vector3i punchPosition;
 			Vector3i blockPosition;
 			// Probes only 0.5 units ahead of the current position each frame.
-			if(MapRayIntersection.Raycast(Map.instance, new Ray(this.myTransform.position, this.myTransform.forward), 0.5f, out punchPosition, out blockPosition))
+			if(MapRayIntersection.Raycast(Map.instance, new Ray(this.myTransform.position, (vx + vy).normalized), 0.5f, out punchPosition, out blockPosition))
 			{
 				//punchPosition is empty space, and blockPosition is the block to punch
 				//do something, then destroy self

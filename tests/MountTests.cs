@@ -70,6 +70,17 @@ public class MountTests
 		Assert.Single(Play.Sent("DismountSiegeWeaponRPC"));
 		Assert.True(Me.cam.gameObject.activeSelf);
 		Assert.True(On("Jump"));
+
+		// Taken by another, it keeps him when this player, aiming at it, dies.
+		GameObject gunner = Play.Remote("Gunner", Team.Red, ballista.transform.position);
+		PhotonHost.DeliverRPC(Play.Owner(gunner), ballista.GetComponent<PhotonView>(), "MountSiegeWeaponRPC", Play.Owner(gunner).ID);
+		Play.Stand(ballista.transform.position.x - 2f, ballista.transform.position.z, 90f);
+		Phone.Do("drag 0 -10");
+		PhotonHost.DeliverRPC(Play.Owner(gunner), gunner.GetComponent<PhotonView>(), "ReceiveDamageRPC", Play.Owner(gunner), Me.health, false);
+		EngineHost.Run(0.1f);
+		Assert.Equal(MultiplayerState.Dead, Me.multiplayerState);
+		Assert.Equal(Play.Owner(gunner).ID, ballista.controllingPlayer);
+		Assert.Single(Play.Sent("DismountSiegeWeaponRPC"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -220,6 +231,14 @@ public class MountTests
 		Phone.Do("tap Dismount");
 		Assert.False(Me.isRidingDragon);
 		Assert.Single(Play.Sent("DismountRPC"));
+
+		// Still landing, it takes no rider and stays the server's.
+		while (!System.Array.Exists(GameObject.FindGameObjectsWithTag("DragonSpawnPosition"), s => Vector3.Distance(s.transform.position, dragon.transform.position) < 2f))
+			EngineHost.Step();
+		Play.Before(dragon.gameObject, 2.5f);
+		Phone.Do("tap Action");
+		Assert.False(Me.isRidingDragon);
+		Assert.Equal(0, dragon.ownerId);
 		Phone.Do("wait 30");
 		Assert.Contains(GameObject.FindGameObjectsWithTag("DragonSpawnPosition"), s => Mathf.Abs(s.transform.position.x - dragon.transform.position.x) < 0.1f && Mathf.Abs(s.transform.position.z - dragon.transform.position.z) < 0.1f);
 		Assert.Empty(EngineHost.Exceptions);

@@ -253,6 +253,20 @@ public class OnlineTests
 			Assert.Equal(masters[i].blockID, b.blockID);
 			Assert.Equal(masters[i].energy, b.energy);
 		}
+
+		// Sent again (a new master answers), the mounts take its riders: none, or one whose warrior isn't here.
+		PhotonPlayer walker = PhotonHost.AddRemotePlayer("Walker", new Hashtable { { "GodMode", false } });
+		HorseManager horse = GameObject.Find("Horse").GetComponent<HorseManager>();
+		DragonManager dragon = GameObject.Find("Dragon").GetComponent<DragonManager>();
+		GiantManager giant = GameObject.Find("Giant").GetComponent<GiantManager>();
+		foreach (int owner in new[] { master.ID, 0, master.ID, walker.ID })
+		{
+			object[] args = (object[])reply.args.Clone();
+			foreach (int i in new[] { 5, 8, 10 })
+				args[i] = ((int[])args[i]).Select(o => owner).ToArray();
+			PhotonHost.DeliverRPC(master, masterView, "ReceiveMapDataRPC", args);
+			Assert.All(new[] { horse.IsMounted, dragon.IsMounted, giant.IsMounted }, m => Assert.Equal(owner == master.ID, m));
+		}
 		PhotonHost.DeliverRPC(master, masterView, "SetMapStateRPC", (int)MapState.Playing);
 		Phone.Do("wait 0.2");
 		Assert.Equal(MapState.Playing, GameManager.me.mapState);

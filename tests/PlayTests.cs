@@ -298,9 +298,12 @@ public class PlayTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Blue takes the red flag and dies: it drops where he fell and goes home after its return time.
-	[Fact]
-	public void ADroppedFlagReturnsAfterItsTime()
+	// Blue takes the red flag and dies: it drops where he fell and goes home after its return time, unless a
+	// teammate takes it on.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ADroppedFlagReturnsAfterItsTime(bool takenOn)
 	{
 		Play.Online(false);
 		FlagManager red = FlagManager.RedFlag;
@@ -315,6 +318,15 @@ public class PlayTests
 		Assert.Null(red.carryingPlayer);
 		Vector3 dropped = red.transform.position;
 		Assert.NotEqual(home, dropped);
+		if (takenOn)
+		{
+			GameObject mate = Play.Remote("Mate", Team.Blue, dropped);
+			PhotonHost.DeliverRPC(Play.Owner(mate), red.GetComponent<PhotonView>(), "OnPickup", mate.GetComponent<PhotonView>().viewID);
+			Phone.Do("wait " + red.returnTime);
+			Assert.Same(mate.GetComponent<NetworkManager>(), red.carryingPlayer);
+			Assert.False(red.BigFlag.activeSelf);
+			return;
+		}
 		Phone.Do("wait " + (red.returnTime - 1f));
 		Assert.Equal(dropped, red.transform.position);
 		Phone.Do("wait 1");
